@@ -23,7 +23,9 @@ public class EditorTests
         return file;
     }
 
-    static clsNodeD Transmission837() => (clsNodeD)clsTreeD2.BuildTree(new CEdiFile(Write(Sample)), "a.x12", new HipaaSchema()).Nodes[0];
+    static clsNodeD Tree() => clsTreeD2.BuildTree(new CEdiFile(Write(Sample)), "a.x12", new HipaaSchema());
+
+    static clsNodeD Transmission837() => (clsNodeD)Tree().Nodes[0];
 
     [Fact]
     public void TrialHas30DaysFirstAndNoneAfter31()
@@ -71,7 +73,7 @@ public class EditorTests
     [Fact]
     public void TreeParsesTheHipaaInterchangeAndKeepsTheOtherRaw()
     {
-        clsNodeD root = clsTreeD2.BuildTree(new CEdiFile(Write(Sample)), "a.x12", new HipaaSchema());
+        clsNodeD root = Tree();
         clsNodeD hipaa = (clsNodeD)root.Nodes[0], other = (clsNodeD)root.Nodes[1];
         Assert.Equal(9, hipaa.Nodes.Count);
         Assert.False(clsTreeD2.UnParsedTransmission(hipaa));
