@@ -158,6 +158,7 @@ namespace Calvirix.Hipaa.Editor
                 sFile = dlgOpenFile.FileName;
                 saveInputFolder(sFile);
             }
+            dlgOpenFile.Dispose();
             return sFile;
         }
 
