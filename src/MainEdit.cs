@@ -41,7 +41,7 @@ namespace Calvirix.Hipaa.Editor
                 SegmentDef segmentDef = hipaa.SegDef(sSegmentID);
                 // The array holds the segment ID plus one empty slot per element in the schema
                 // definition.
-                string[] saEmptySegment = (string[])emptySegment(segmentDef,sSegmentID);
+                string[] saEmptySegment = emptySegment(segmentDef,sSegmentID);
                 nd = new clsNodeD(null, saEmptySegment);
                 nd.ImageKey = "new";
                 nd.SelectedImageKey = "new";
@@ -121,12 +121,9 @@ namespace Calvirix.Hipaa.Editor
         /// </summary>
         static private List<string> treeList(clsNodeD ndRoot,List<string>l,string sDE)
         {
-            string sOnePointThreeOnly;
-
             if (ndRoot.DNodeType == SDNode.DSeg)
             {
-                sOnePointThreeOnly = string.Join(sDE, ndRoot.DataElements);
-                l.Add(sOnePointThreeOnly);
+                l.Add(string.Join(sDE, ndRoot.DataElements));
             }
             else if (clsTreeD2.UnParsedTransmission(ndRoot))
             {
