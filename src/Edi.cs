@@ -55,7 +55,7 @@ namespace Calvirix.Edi.Bin
         }
     }
 
-    static class clsTreeD2
+    static class clsTreeD
     {
         // A transmission with a segment that the schema does not define keeps its segments raw.
         public static clsNodeD BuildTree(CEdiFile edi, string sFile, HipaaSchema hipaa)

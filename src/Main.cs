@@ -60,7 +60,7 @@ namespace Calvirix.Hipaa.Editor
             }
             sFile = s;
             tvD.Nodes.Clear();
-            tvD.Nodes.Add(clsTreeD2.BuildTree(edi, sFile, hipaa));
+            tvD.Nodes.Add(clsTreeD.BuildTree(edi, sFile, hipaa));
             tvD.ExpandAll();
             miSave.Enabled = Program.Licensed;
         }

@@ -125,7 +125,7 @@ namespace Calvirix.Hipaa.Editor
             {
                 l.Add(string.Join(sDE, ndRoot.DataElements));
             }
-            else if (clsTreeD2.UnParsedTransmission(ndRoot))
+            else if (clsTreeD.UnParsedTransmission(ndRoot))
             {
                 // A transmission left unparsed has no child nodes to walk, so its stored raw
                 // segments are copied as they are.

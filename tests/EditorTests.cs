@@ -23,7 +23,7 @@ public class EditorTests
         return file;
     }
 
-    static clsNodeD Tree() => clsTreeD2.BuildTree(new CEdiFile(Write(Sample)), "a.x12", new HipaaSchema());
+    static clsNodeD Tree() => clsTreeD.BuildTree(new CEdiFile(Write(Sample)), "a.x12", new HipaaSchema());
 
     static clsNodeD Transmission837() => (clsNodeD)Tree().Nodes[0];
 
@@ -76,8 +76,8 @@ public class EditorTests
         clsNodeD root = Tree();
         clsNodeD hipaa = (clsNodeD)root.Nodes[0], other = (clsNodeD)root.Nodes[1];
         Assert.Equal(9, hipaa.Nodes.Count);
-        Assert.False(clsTreeD2.UnParsedTransmission(hipaa));
-        Assert.True(clsTreeD2.UnParsedTransmission(other));
+        Assert.False(clsTreeD.UnParsedTransmission(hipaa));
+        Assert.True(clsTreeD.UnParsedTransmission(other));
         Assert.Empty(other.Nodes);
         Assert.Equal("BEG*00*SA*PO1**20260101", other.Segments[3]);
     }
@@ -110,7 +110,7 @@ public class EditorTests
     {
         string file = Write(Sample);
         CEdiFile edi = new CEdiFile(file);
-        clsNodeD root = clsTreeD2.BuildTree(edi, file, new HipaaSchema());
+        clsNodeD root = clsTreeD.BuildTree(edi, file, new HipaaSchema());
         clsNodeD transmission = (clsNodeD)root.Nodes[0];
         MainEdit.AddSegment((clsNodeD)transmission.Nodes[3], false, "REF", new HipaaSchema()).DataElements = new[] { "REF", "EI", "123" };
         MainEdit.DeleteSegment(transmission.Nodes[5]);
